@@ -29,6 +29,11 @@ namespace OfficeHelper
             get { return app.Language; }
         }
 
+        public override int Language
+        {
+            get { return (int)LanguageID; }
+        }
+
         public override void SaveActiveDocument(string fileName)
         {
             activeDocument.SaveAs(fileName, Microsoft.Office.Interop.Word.WdSaveFormat.wdFormatDocument);
