@@ -79,8 +79,7 @@ namespace OfficeHelper
 
         private static void KillProcessByName(string name)
         {
-            var ps = Process.GetProcessesByName(name);
-            foreach (Process p in ps)
+            foreach (Process p in Process.GetProcessesByName(name))
             {
                 p.CloseMainWindow();
                 if (Info != null)
@@ -88,8 +87,7 @@ namespace OfficeHelper
             }
 
             Thread.Sleep(3000);
-            var qs = Process.GetProcessesByName(name);
-            foreach (Process p in qs)
+            foreach (Process p in Process.GetProcessesByName(name))
             {
                 p.Kill();
                 if (Info != null)
